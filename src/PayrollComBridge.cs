@@ -61,8 +61,12 @@ namespace PayrollBridge
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // A new channel replaces the old one without closing it, so each reconnect leaves the
-            // previous channel to be collected.
+            // Any previous channel is aborted before the new one replaces it, so neither a reconnect
+            // nor a repeated call leaves its connection open.
+            if (com != null)
+            {
+                ((IClientChannel)com).Abort();
+            }
             com = new ServiceWrapper<IPayrollService>(valueA, valueB).Channel;
         }
 
@@ -354,13 +358,13 @@ namespace PayrollBridge
             {
                 p_data_out = (object)0;
                 p_txtError = ex.Message;
-                return (int)0;
+                return (int)1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = (object)0;
                 p_txtError = ex.Message;
-                return (int)0;
+                return (int)1;
             }
             catch (Exception ex)
             {

@@ -167,6 +167,18 @@ namespace PayrollBridge.Tests
                 fixture.Servicio.Stop();
                 fixture.Servicio.Start(ServicioFixture.Puerto);
                 Assert.Equal(1, bridge.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out stError));
+
+                // With the service down the replayed login fails, and so does the call.
+                fixture.Servicio.Stop();
+                try
+                {
+                    Assert.Throws<COMException>(() => bridge.AS_GetRecords("Empleados", -1, out recsOut, 0, "", ref parametros, ref ownerData));
+                    Assert.Equal(1, bridge.ProgramLogin(new object[] { "ana", "secreto" }, out dataOut, out stError));
+                }
+                finally
+                {
+                    fixture.Servicio.Start(ServicioFixture.Puerto);
+                }
             }
         }
 
