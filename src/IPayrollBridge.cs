@@ -13,7 +13,7 @@ namespace PayrollBridge
         /// <summary>
         /// Must be called before any other member, since it creates the service channel.
         /// </summary>
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string aplicacion, string ambiente);
         /// <summary>
         /// Must succeed before the first automatic reconnect, because its input is replayed to
         /// rebuild the session.

@@ -33,8 +33,8 @@ namespace PayrollBridge
         object g_data_in;
         object g_data_out;
         string g_Txterror;
-        string g_valueA;
-        string g_valueB;
+        string g_aplicacion;
+        string g_ambiente;
 
         /// <summary>
         /// Rebuilds the channel from the stored connection values and repeats the last login. It
@@ -43,7 +43,7 @@ namespace PayrollBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_aplicacion, g_ambiente);
             // A login result of 1 is treated as failure; the service's error text becomes the COM
             // error.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1) //Si manda error el inicio de Sesión
@@ -55,19 +55,19 @@ namespace PayrollBridge
         /// <summary>
         /// Conecta con WCF
         /// </summary>
-        /// <param name="valueA">Aplicación (Corresponde a cada software)</param>
-        /// <param name="valueB">Ambiente (Producción, Prueba, Desarrollo). Correspondientes a cada servidor que debe conectar</param>
-        public void Set_Appserver(string valueA, string valueB)
+        /// <param name="aplicacion">Aplicación (Corresponde a cada software)</param>
+        /// <param name="ambiente">Ambiente (Producción, Prueba, Desarrollo). Correspondientes a cada servidor que debe conectar</param>
+        public void Set_Appserver(string aplicacion, string ambiente)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_aplicacion = aplicacion;
+            g_ambiente = ambiente;
             // Any previous channel is aborted before the new one replaces it, so neither a reconnect
             // nor a repeated call leaves its connection open.
             if (com != null)
             {
                 ((IClientChannel)com).Abort();
             }
-            com = new ServiceWrapper<IPayrollService>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IPayrollService>(aplicacion, ambiente).Channel;
         }
 
 
