@@ -82,10 +82,10 @@ namespace PayrollBridge
         {
             try
             {
-                object aplicarUpdates = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object aplicarUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aplicarUpdates == null)
                 {
-                    return (object)System.DBNull.Value;
+                    return System.DBNull.Value;
                 }
                 else
                 {
@@ -99,10 +99,10 @@ namespace PayrollBridge
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object aplicarUpdates = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object aplicarUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aplicarUpdates == null)
                 {
-                    return (object)System.DBNull.Value;
+                    return System.DBNull.Value;
                 }
                 else
                 {
@@ -112,10 +112,10 @@ namespace PayrollBridge
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object aplicarUpdates = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object aplicarUpdates = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (aplicarUpdates == null)
                 {
-                    return (object)System.DBNull.Value;
+                    return System.DBNull.Value;
                 }
                 else
                 {
@@ -158,7 +158,7 @@ namespace PayrollBridge
 
             try
             {
-                object reporte = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                object reporte = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 // Params is reset to "" after each call, so values changed by the service in
                 // arrParams are never passed back to the client.
                 Params = "";
@@ -171,14 +171,14 @@ namespace PayrollBridge
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object reporte = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                object reporte = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return reporte;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object reporte = (object)com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
+                object reporte = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref arrParams, ref OwnerData);
                 Params = "";
                 return reporte;
             }
@@ -207,7 +207,7 @@ namespace PayrollBridge
 
             try
             {
-                return (object)this.com.AS_DataRequest(ProviderName, objData);
+                return this.com.AS_DataRequest(ProviderName, objData);
             }
             catch (FaultException ex)
             {
@@ -216,7 +216,7 @@ namespace PayrollBridge
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return (object)this.com.AS_DataRequest(ProviderName, objData);
+                return this.com.AS_DataRequest(ProviderName, objData);
             }
             catch (TimeoutException ex)
             {
@@ -232,7 +232,7 @@ namespace PayrollBridge
         {
             try
             {
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (FaultException ex)
             {
@@ -241,7 +241,7 @@ namespace PayrollBridge
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return (object)com.AS_GetProviderNames();
+                return com.AS_GetProviderNames();
             }
             catch (TimeoutException ex)
             {
@@ -257,7 +257,7 @@ namespace PayrollBridge
         {
             try
             {
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -266,7 +266,7 @@ namespace PayrollBridge
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return (object)com.AS_GetParams(ProviderName, ref OwnerData);
+                return com.AS_GetParams(ProviderName, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -282,7 +282,7 @@ namespace PayrollBridge
         {
             try
             {
-                return (object)this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (FaultException ex)
             {
@@ -291,7 +291,7 @@ namespace PayrollBridge
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                return (object)this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
+                return this.com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
             catch (TimeoutException ex)
             {
@@ -356,15 +356,15 @@ namespace PayrollBridge
             }
             catch (CommunicationException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
-                return (int)1;
+                return 1;
             }
             catch (TimeoutException ex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = ex.Message;
-                return (int)1;
+                return 1;
             }
             catch (Exception ex)
             {
@@ -420,8 +420,7 @@ namespace PayrollBridge
         {
             try
             {
-                DateTime fecha = (DateTime)com.BuscarFechaServidor();
-                return fecha;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException ex)
             {
@@ -499,8 +498,7 @@ namespace PayrollBridge
             try
             {
                 object[] arrDataIN = (object[])pDataIN;
-                int respuesta = com.GenerarRMT(arrDataIN);
-                return respuesta;
+                return com.GenerarRMT(arrDataIN);
             }
             catch (FaultException ex)
             {
